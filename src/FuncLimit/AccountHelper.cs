@@ -1,4 +1,3 @@
-using HSExamModel.TypedDataSet.CommonDataSetTableAdapters;
 using HSExamModel.TypedDataSet;
 using HSExamModel.TypedDataSet.School;
 using System.Data;

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using DxbClient;
-using HSExamModel.TypedDataSet.Roster;
-using HSExamModel.TypedDataSet.CommonDataSetTableAdapters;
 using System.Data;
-using HSExamModel.TypedDataSet.RosterSelectedList;
-using HSExamBusiness.AreaType;
 using System.Collections.ObjectModel;
 
 namespace HSExamBusiness.RosterPrint

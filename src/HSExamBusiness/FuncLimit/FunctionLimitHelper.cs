@@ -3,8 +3,6 @@ using System;
 using DxbClient.DataExchangeBridgeExtension;
 using DxbClient;
 using HSExamModel.TypedDataSet;
-using HSExamModel.HSExamAppCode;
-using HSExamModel.TypedDataSet.FunctionLimitTableAdapters;
 
 namespace HSExamBusiness.FuncLimit
 {

@@ -6,11 +6,7 @@ using DxbClient.DataExchangeBridgeExtension;
 using DxbClient;
 using HSExamModel.TypedDataSet;
 using HSExamModel.TypedDataSet.BaseData;
-using HSExamModel.HSExamAppCode;
 using HSExamModel.TypedDataSet.HSStudent;
-using HSExamModel.TypedDataSet.HSStudent.HighSchoolStudentEntityTableAdapters;
-using HSExamModel.TypedDataSet.HSStudent.StudentInforTableAdapters;
-using HSExamModel.TypedDataSet.HSStudent.StudentInforWithoutPhotoTableAdapters;
 
 namespace HSExamBusiness.HSStudent
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using DxbClient;
-using HSExamModel.TypedDataSet.Grouping;
 
 namespace HSExamBusiness.Matriculate
 {

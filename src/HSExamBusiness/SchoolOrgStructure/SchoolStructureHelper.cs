@@ -1,9 +1,7 @@
 using DxbClient.DataExchangeBridgeExtension;
 using DxbClient;
 using HSExamModel.TypedDataSet.School;
-using HSExamModel.TypedDataSet.School.SchoolStructureTableAdapters;
 
-using HSExamModel.HSExamAppCode;
 using HSExamModel.TypedDataSet;
 
 namespace HSExamBusiness.SchoolOrgStructure
