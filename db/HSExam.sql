@@ -377,7 +377,8 @@ CREATE TABLE WillPick (
     Status int NOT NULL,
     AccountId int NULL,
     WillPickTypeID int NULL,
-    Memo nvarchar(200) NULL
+    Memo nvarchar(200) NULL,
+    PickNo varchar(10) NULL
 )
 GO
 
@@ -415,7 +416,7 @@ LEFT JOIN School P ON P.OrgId = E.OrgId
 GO
 CREATE VIEW V_EXPORT_SCHOOLDOWNLOAD AS
 SELECT W.STATUS AS MATRISTATUS, W.ORGID AS MATRISCHOOLID, H.ArchiveCode, S.StudentName,
-    -E.SumScore AS SORTSCORE1, E.CombinedScoreResult AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
+    -E.SumScore AS SORTSCORE1, -E.CombinedScore AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -434,7 +435,7 @@ JOIN Student S ON S.StudentId = H.StudentId
 GO
 CREATE VIEW V_INNERMATRI_MATRILIST AS
 SELECT W.STATUS AS RECRUITSTATUS, W.RECRUITTYPECODE, H.OrgId AS ORGID, W.ORGID AS INPUTORGID, H.ArchiveCode, S.StudentName,
-    -E.SumScore AS SORTSCORE1, E.CombinedScoreResult AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
+    -E.SumScore AS SORTSCORE1, -E.CombinedScore AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -442,7 +443,7 @@ LEFT JOIN StudentExamResultSummary E ON E.StudentId = W.STUDENTID
 GO
 CREATE VIEW V_INNERMATRI_STUDENTLIST AS
 SELECT W.STATUS AS RECRUITSTATUS, W.RECRUITTYPECODE, H.OrgId AS ORGID, W.ORGID AS INPUTORGID, H.ArchiveCode, S.StudentName,
-    -E.SumScore AS SORTSCORE1, E.CombinedScoreResult AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
+    -E.SumScore AS SORTSCORE1, -E.CombinedScore AS SORTSCORE2, H.RemarkLevel AS SORTSCORE3, -E.SubjectOrderScore AS SORTSCORE4
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -461,7 +462,7 @@ JOIN SchoolScholingLength L ON L.OrgId = S.OrgId
 GO
 CREATE VIEW V_MATRI_MAINLIST_DATA AS
 SELECT W.STUDENTID, H.ArchiveCode, S.StudentName, W.RECRUITTYPECODE, W.ORGID AS WILLSCHOOLID, H.ISAREASTUDENT,
-    -E.SumScore AS SORTSUMSCORE, E.CombinedScoreResult AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
+    -E.SumScore AS SORTSUMSCORE, -E.CombinedScore AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -469,7 +470,7 @@ LEFT JOIN StudentExamResultSummary E ON E.StudentId = W.STUDENTID
 GO
 CREATE VIEW V_MATRI_MAINLIST_FINALDATA AS
 SELECT W.STUDENTID, H.ArchiveCode, S.StudentName, W.RECRUITTYPECODE, W.ORGID AS WILLSCHOOLID, H.ISAREASTUDENT, W.STATUS AS RECRUITSTATUS,
-    -E.SumScore AS SORTSUMSCORE, E.CombinedScoreResult AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
+    -E.SumScore AS SORTSUMSCORE, -E.CombinedScore AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -478,7 +479,7 @@ GO
 CREATE VIEW V_MATRI_MAINLIST_FINALDATA_ALLSTUDENTINFO AS
 SELECT W.STUDENTID, H.ArchiveCode, H.SignUpCode, S.StudentName, X.CodeName AS Sex, H.GraduateSchoolName, E.SumScore, E.CombinedScoreResult,
     W.RECRUITTYPECODE, W.ORGID AS WILLSCHOOLID, H.ISAREASTUDENT, W.STATUS AS RECRUITSTATUS,
-    -E.SumScore AS SORTSUMSCORE, E.CombinedScoreResult AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
+    -E.SumScore AS SORTSUMSCORE, -E.CombinedScore AS SORTCOMBINEDSCORE, H.RemarkLevel AS SORTREMARKSCORE, -E.SubjectOrderScore AS SORTSUBJECTORDERSCORE
 FROM STUDENTWILL W
 JOIN HighSchoolStudent H ON H.StudentId = W.STUDENTID
 JOIN Student S ON S.StudentId = W.STUDENTID
@@ -545,7 +546,8 @@ BEGIN
         AND (@HighSchoolWillCode = '' OR F.HighSchoolMatriculateTypeCode = @HighSchoolWillCode)
         AND (@ArchiveCode = '' OR ',' + @ArchiveCode + ',' LIKE '%,' + C.ArchiveCode + ',%')
         AND (@Status = '' OR ISNULL(W.Status, 0) = CAST(@Status AS int))
-        AND (@MinScoreLevel = '' OR E.CombinedScoreResult <= @MinScoreLevel + '+')
+        AND (@MinScoreLevel = '' OR (CHARINDEX('+', @MinScoreLevel) > 0 AND E.CombinedScoreResult <= @MinScoreLevel AND E.CombinedScoreResult <> LEFT(@MinScoreLevel, 1))
+            OR (CHARINDEX('+', @MinScoreLevel) = 0 AND E.CombinedScoreResult <= @MinScoreLevel + '+'))
     ORDER BY E.SubjectOrderScore DESC
 END
 GO
@@ -561,7 +563,7 @@ BEGIN
     JOIN Student A ON A.StudentId = F.StudentId
     JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
     LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
-    WHERE W.WillPickTypeID = @TypeId AND W.Status >= 2 AND W.Status < 5
+    WHERE W.WillPickTypeID = @TypeId AND W.Status = 2
         AND (@HighSchoolMatriculateTypeCode = '' OR F.HighSchoolMatriculateTypeCode = @HighSchoolMatriculateTypeCode)
     ORDER BY E.SubjectOrderScore DESC
 END
@@ -578,7 +580,7 @@ BEGIN
     JOIN Student A ON A.StudentId = F.StudentId
     JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
     LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
-    WHERE F.BatchCode = @PickNo AND W.Status = @Status
+    WHERE W.PickNo = @PickNo AND W.Status = @Status
     ORDER BY E.SubjectOrderScore DESC
 END
 GO
@@ -601,14 +603,18 @@ GO
 CREATE PROCEDURE Luqu_GetPickUpList
 AS
 BEGIN
-    SELECT F.HighSchoolMatriculateTypeCode, T.HighSchoolMatriculateTypeName, F.BatchCode, B.BatchName, F.WillOrder, COUNT(*) AS Total
+    -- the students already picked
+    SELECT W.Status, F.StudentWillID, F.StudentId, F.HighSchoolMatriculateTypeCode, T.HighSchoolMatriculateTypeName, F.BatchCode, B.BatchName, F.WillOrder,
+        A.StudentName, C.SignUpCode, C.ArchiveCode, E.SumScore, E.CombinedScoreResult, W.AccountId, W.WillPickTypeID, W.PickNo
     FROM WillPick W
     JOIN HighSchoolStudentWill F ON F.StudentWillID = W.StudentWillID
+    JOIN Student A ON A.StudentId = F.StudentId
+    JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
+    LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
     LEFT JOIN HighSchoolMatriculateType T ON T.HighSchoolMatriculateTypeCode = F.HighSchoolMatriculateTypeCode
     LEFT JOIN Batch B ON B.BatchCode = F.BatchCode
     WHERE W.Status <> 0
-    GROUP BY F.HighSchoolMatriculateTypeCode, T.HighSchoolMatriculateTypeName, F.BatchCode, B.BatchName, F.WillOrder
-    ORDER BY F.HighSchoolMatriculateTypeCode, F.BatchCode, F.WillOrder
+    ORDER BY F.HighSchoolMatriculateTypeCode, E.SubjectOrderScore DESC
 END
 GO
 CREATE PROCEDURE Luqu_GetRevocationPickWill
@@ -641,7 +647,7 @@ BEGIN
     JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
     LEFT JOIN C_SexType X ON X.SexTypeCode = A.SexTypeCode
     LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
-    WHERE F.HighSchoolMatriculateTypeCode = @MatriculateTypeCode AND (@PickNo = '' OR F.BatchCode = @PickNo)
+    WHERE F.HighSchoolMatriculateTypeCode = @MatriculateTypeCode AND (@PickNo = '' OR W.PickNo = @PickNo)
         AND W.Status <> 0 AND (@IsExport = 0 OR W.Status = 5)
     ORDER BY E.SubjectOrderScore DESC
 END
@@ -667,18 +673,23 @@ CREATE PROCEDURE Luqu_GetStudentWill
     @MinScoreLevel varchar(10) = ''
 AS
 BEGIN
-    SELECT ISNULL(W.Status, 0) AS Status, F.StudentWillID, F.StudentId, F.HighSchoolMatriculateTypeCode, F.BatchCode, F.WillOrder, A.StudentName, C.SignUpCode, C.ArchiveCode,
-        E.SumScore, E.CombinedScoreResult, W.AccountId, W.WillPickTypeID, W.Memo
-    FROM HighSchoolStudentWill F
-    JOIN Student A ON A.StudentId = F.StudentId
-    JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
-    LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
-    LEFT JOIN WillPick W ON W.StudentWillID = F.StudentWillID
-    WHERE (@BatchCode = '' OR F.BatchCode = @BatchCode) AND (@Order = '' OR F.WillOrder = @Order)
-        AND (@ZoneCode IN ('', '0') OR C.SignUpCode LIKE @ZoneCode + '%')
+    -- the unpicked students of a batch and will order: what WillHelper.GetStudentWillPick gives with status "1"
+    SELECT ISNULL(G.Status, 0) AS Status, F.StudentWillID, A.StudentId, F.HighSchoolMatriculateTypeCode, StudentName, B.CodeName AS Sex, D.CodeName AS StudentType, ArchiveCode,
+        ChineseResult, Chinese, ArithResult, Arith, EnglishResult, English, PhysicsResult, Physics, ChemistryResult, Chemistry, SynthetizeResult, Synthetize, SumScoreResult, SumScore, PhysicalEducation,
+        AddingScore, CombinedScoreResult, CombinedScore, PhysicsExperimentResult, ChemistryExperimentResult, InformationTechnique, SynthetizeEducation, G.AccountId, G.WillPickTypeID
+    FROM Student A
+    LEFT JOIN C_SexType B ON A.SexTypeCode = B.SexTypeCode
+    LEFT JOIN HighSchoolStudent C ON A.StudentId = C.StudentId
+    LEFT JOIN C_StudentType D ON C.StudentTypeCode = D.StudentTypeCode
+    LEFT JOIN StudentExamResultSummary E ON A.StudentId = E.StudentId
+    LEFT JOIN HighSchoolStudentWill F ON A.StudentId = F.StudentId
+    LEFT JOIN WillPick G ON G.StudentWillID = F.StudentWillID
+    WHERE F.BatchCode = @BatchCode AND F.WillOrder = @Order AND ISNULL(G.Status, 0) < 2
+        AND F.StudentId NOT IN (SELECT StudentId FROM HighSchoolStudentWill WHERE StudentWillID IN (SELECT StudentWillID FROM WillPick WHERE Status <> 0))
+        AND (@ZoneCode = '0' OR C.SignUpCode LIKE @ZoneCode + '%')
         AND (@MatriculateTypeCode = '' OR F.HighSchoolMatriculateTypeCode = @MatriculateTypeCode)
-        AND (@MinScoreLevel = '' OR E.CombinedScoreResult <= @MinScoreLevel + '+')
-        AND F.StudentId NOT IN (SELECT H.StudentId FROM HighSchoolStudentWill H JOIN WillPick P ON P.StudentWillID = H.StudentWillID WHERE P.Status <> 0)
+        AND (@MinScoreLevel = '' OR (CHARINDEX('+', @MinScoreLevel) > 0 AND E.CombinedScoreResult <= @MinScoreLevel AND E.CombinedScoreResult <> LEFT(@MinScoreLevel, 1))
+            OR (CHARINDEX('+', @MinScoreLevel) = 0 AND E.CombinedScoreResult <= @MinScoreLevel + '+'))
     ORDER BY E.SubjectOrderScore DESC
 END
 GO
@@ -709,7 +720,7 @@ BEGIN
     JOIN Student A ON A.StudentId = F.StudentId
     JOIN HighSchoolStudent C ON C.StudentId = F.StudentId
     LEFT JOIN StudentExamResultSummary E ON E.StudentId = F.StudentId
-    WHERE F.BatchCode = @PickNo AND W.Status <> 0
+    WHERE W.PickNo = @PickNo
     ORDER BY E.SubjectOrderScore DESC
 END
 GO
@@ -718,7 +729,7 @@ CREATE PROCEDURE Luqu_IsHaveOperator
     @OperatorType int
 AS
 BEGIN
-    SELECT ID FROM AuditRecord WHERE BatchCode = @PickNo AND AuditRecordType = @OperatorType AND AuditStatus = 1
+    SELECT StudentWillID FROM WillPick WHERE PickNo = @PickNo AND WillPickTypeID = @OperatorType
 END
 GO
 CREATE PROCEDURE Luqu_Search
@@ -743,7 +754,8 @@ BEGIN
         AND (@HighSchoolWillCode = '' OR F.HighSchoolMatriculateTypeCode = @HighSchoolWillCode)
         AND (@ArchiveCode = '' OR ',' + @ArchiveCode + ',' LIKE '%,' + C.ArchiveCode + ',%')
         AND (@Status = '' OR ISNULL(W.Status, 0) = CAST(@Status AS int))
-        AND (@MinScoreLevel = '' OR E.CombinedScoreResult <= @MinScoreLevel + '+')
+        AND (@MinScoreLevel = '' OR (CHARINDEX('+', @MinScoreLevel) > 0 AND E.CombinedScoreResult <= @MinScoreLevel AND E.CombinedScoreResult <> LEFT(@MinScoreLevel, 1))
+            OR (CHARINDEX('+', @MinScoreLevel) = 0 AND E.CombinedScoreResult <= @MinScoreLevel + '+'))
     ORDER BY E.SubjectOrderScore DESC
 END
 GO
@@ -777,7 +789,7 @@ CREATE PROCEDURE p_DeleteAccount
     @Result int OUTPUT
 AS
 BEGIN
-    IF EXISTS (SELECT * FROM OrgFramework F JOIN Account A ON F.ParentFrameworkId = A.FrameworkId WHERE A.AccountId = @AccountId)
+    IF EXISTS (SELECT * FROM Account A JOIN OrgFramework F ON F.ParentFrameworkId = A.FrameworkId JOIN Account C ON C.FrameworkId = F.FrameworkId WHERE A.AccountId = @AccountId)
     BEGIN
         SET @Result = 1
         RETURN

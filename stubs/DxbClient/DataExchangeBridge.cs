@@ -220,7 +220,13 @@ namespace DxbClient
 
         private static DataTable FirstTable(DataSet ds)
         {
-            return ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
+            if (ds.Tables.Count == 0)
+            {
+                return new DataTable();
+            }
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
         }
 
         private static object Scalar(DataSet ds)

@@ -8,6 +8,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Transactions;
 using Microsoft.Data.Sqlite;
 using Microsoft.SqlServer.TransactSql.ScriptDom;
 using static SqlServerStandIn.TSqlTranslator;
@@ -54,6 +55,8 @@ namespace SqlServerStandIn
         private int _rows;
         private long _rowCount;
         private object _identity = DBNull.Value;
+        private Ambient _ambient;
+        private static readonly ConcurrentDictionary<string, Ambient> Scopes = new ConcurrentDictionary<string, Ambient>();
         #endregion
 
         #region 连接与事务
@@ -62,10 +65,23 @@ namespace SqlServerStandIn
         /// </summary>
         public StandInConnection(string connectionString)
         {
+            Transaction scope = Transaction.Current;
+            string key = scope == null ? null : scope.TransactionInformation.LocalIdentifier + "|" + connectionString;
+            if (key != null && Scopes.TryGetValue(key, out _ambient))
+            {
+                _db = _ambient.Db;
+                _tx = _ambient.Tx;
+                return;
+            }
             _db = new SqliteConnection(connectionString);
             _db.Open();
             TSqlFunctions.Register(_db);
             Sqlite("PRAGMA busy_timeout = 30000; PRAGMA journal_mode = WAL; PRAGMA synchronous = NORMAL; CREATE TABLE IF NOT EXISTS __procedures (Name TEXT PRIMARY KEY COLLATE NOCASE, Body TEXT)");
+            if (key != null)
+            {
+                _ambient = Scopes[key] = new Ambient { Key = key, Db = _db, Tx = _tx = _db.BeginTransaction(false) };
+                scope.EnlistVolatile(_ambient, EnlistmentOptions.None);
+            }
         }
 
         /// <summary>
@@ -78,7 +94,7 @@ namespace SqlServerStandIn
 
         public void Commit()
         {
-            if (_tx != null)
+            if (_tx != null && _ambient == null)
             {
                 _tx.Commit();
             }
@@ -87,11 +103,11 @@ namespace SqlServerStandIn
 
         public void Rollback()
         {
-            if (_tx != null)
+            if (_tx != null && _ambient == null)
             {
                 _tx.Dispose();
+                _tx = null;
             }
-            _tx = null;
             _inTx = false;
         }
 
@@ -114,7 +130,61 @@ namespace SqlServerStandIn
         public void Dispose()
         {
             Rollback();
-            _db.Dispose();
+            if (_ambient == null)
+            {
+                _db.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// TransactionScope 里:同一个库的连接共用一个 SQLite 连接与写事务(SQL Server 把它们登记进同一个事务),
+        /// 连接的 Commit/Rollback 不结束它,范围完成时提交,否则回滚
+        /// </summary>
+        private sealed class Ambient : ISinglePhaseNotification
+        {
+            public string Key;
+            public SqliteConnection Db;
+            public SqliteTransaction Tx;
+
+            public void Prepare(PreparingEnlistment e)
+            {
+                e.Prepared();
+            }
+
+            public void Commit(Enlistment e)
+            {
+                End(true);
+                e.Done();
+            }
+
+            public void Rollback(Enlistment e)
+            {
+                End(false);
+                e.Done();
+            }
+
+            public void InDoubt(Enlistment e)
+            {
+                Rollback(e);
+            }
+
+            public void SinglePhaseCommit(SinglePhaseEnlistment e)
+            {
+                End(true);
+                e.Committed();
+            }
+
+            private void End(bool commit)
+            {
+                Ambient a;
+                Scopes.TryRemove(Key, out a);
+                if (commit)
+                {
+                    Tx.Commit();
+                }
+                Tx.Dispose();
+                Db.Dispose();
+            }
         }
         #endregion
 

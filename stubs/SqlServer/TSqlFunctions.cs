@@ -39,6 +39,7 @@ namespace SqlServerStandIn
                 s == null || start == null || len == null || start < 1 || start > s.Length || len < 0 ? null : s.Substring(0, (int)start - 1) + with + s.Substring((int)Math.Min(s.Length, start.Value - 1 + len.Value)), true);
             db.CreateFunction<string, long?, string>("tsql_left", (s, n) => s == null || n == null ? null : s.Substring(0, (int)Math.Min(s.Length, n.Value)), true);
             db.CreateFunction<string, long?, string>("tsql_right", (s, n) => s == null || n == null ? null : s.Substring((int)Math.Max(0, s.Length - n.Value)), true);
+            db.CreateFunction<object, object, object>("tsql_as", (x, v) => (x is long || x is double) && v is string && double.TryParse((string)v, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? Number((string)v) : v, true);
             db.CreateFunction<object>("tsql_getdate", () => ToSqlite(DateTime.Now));
             db.CreateFunction<string, string, string>("tsql_xml", (name, v) => v == null ? "" : string.Format(" {0}=\"{1}\"", name, SecurityElement.Escape(v).Replace("&apos;", "'")), true);
         }

@@ -294,6 +294,14 @@ namespace SqlServerStandIn
             return others.All(IsNumber) && !(e is Literal) && !(e is UnaryExpression) ? "(" + Expr(e) + " + 0)" : Expr(e);
         }
 
+        /// <summary>
+        /// 字符串字面量与没有列类型的表达式比较时,按那个表达式的值的类型转换(SQL Server 把 '3' 转成 int)
+        /// </summary>
+        private static string As(ScalarExpression e, string other, string text)
+        {
+            return e is StringLiteral && !(other.StartsWith("\"") || other.StartsWith("'")) ? "tsql_as(" + other + ", " + text + ")" : text;
+        }
+
         private static bool IsNumber(ScalarExpression e)
         {
             return e is IntegerLiteral || e is NumericLiteral || (e is UnaryExpression && IsNumber(((UnaryExpression)e).Expression));
@@ -332,7 +340,8 @@ namespace SqlServerStandIn
                         case BooleanComparisonType.LessThanOrEqualTo: case BooleanComparisonType.NotGreaterThan: op = " <= "; break;
                         default: op = " <> "; break;
                     }
-                    return Num(c.FirstExpression, c.SecondExpression) + op + Num(c.SecondExpression, c.FirstExpression);
+                    string x = Num(c.FirstExpression, c.SecondExpression), y = Num(c.SecondExpression, c.FirstExpression);
+                    return As(c.FirstExpression, y, x) + op + As(c.SecondExpression, x, y);
                 case BooleanBinaryExpression bb:
                     return "(" + Bool(bb.FirstExpression) + (bb.BinaryExpressionType == BooleanBinaryExpressionType.And ? " AND " : " OR ") + Bool(bb.SecondExpression) + ")";
                 case BooleanNotExpression n:

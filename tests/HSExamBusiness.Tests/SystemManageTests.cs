@@ -104,6 +104,7 @@ namespace HSExamBusiness.Tests
             C_OrgTypeDao dao = new C_OrgTypeDao();
             Assert.Equal(0, dao.Save(new C_OrgType { OrgTypeCode = 1, CodeName = "招生办" }));
             Assert.Equal(0, dao.Save(new C_OrgType { OrgTypeCode = 2, CodeName = "教育局" }));
+            Assert.Equal(1, dao.Save(new C_OrgType { OrgTypeCode = 3, CodeName = "教育局" }));
             Sql("INSERT INTO SchoolingGrade (SchoolingGradeId, SchoolingLengthCode, No, GradeName) VALUES (1, 2, 3, '初三')");
 
             Assert.Equal("教育局", dao.GetModel(2).CodeName);

@@ -498,7 +498,7 @@ and HighSchoolMatriculateType.HighSchoolMatriculateTypeCode
 
             if (StudentName != "")
             {
-                strSql += string.Format(" and StudentName like '%{0}%' ", EscapeSql(StudentName));
+                strSql += string.Format(" and B.StudentName like '%{0}%' ", EscapeSql(StudentName));
             }
 
             if (willState == "1")
