@@ -45,12 +45,7 @@ namespace System.Data.SqlClient
     public enum SqlBulkCopyOptions
     {
         Default = 0,
-        KeepIdentity = 1,
-        CheckConstraints = 2,
-        TableLock = 4,
-        KeepNulls = 8,
-        FireTriggers = 16,
-        UseInternalTransaction = 32
+        CheckConstraints = 2
     }
 
     /// <summary>
@@ -69,7 +64,7 @@ namespace System.Data.SqlClient
     /// <summary>
     /// 批量写入:一个事务里把 DataTable 的行插入目标表,有对应时按对应,否则按序号
     /// </summary>
-    public sealed class SqlBulkCopy : IDisposable
+    public sealed class SqlBulkCopy
     {
         private readonly string _connectionString;
         private readonly SqlBulkCopyColumnMappingCollection _mappings = new SqlBulkCopyColumnMappingCollection();
@@ -95,14 +90,6 @@ namespace System.Data.SqlClient
                 conn.BulkInsert(DestinationTableName, table, _mappings.Items);
                 conn.Commit();
             }
-        }
-
-        public void Close()
-        {
-        }
-
-        void IDisposable.Dispose()
-        {
         }
     }
 }

@@ -72,25 +72,8 @@ namespace SqlServerStandIn
         #region 查询
         public string Query(QueryExpression q)
         {
-            switch (q)
-            {
-                case QuerySpecification s:
-                    return s.ForClause is XmlForClause ? "SELECT " + ForXml(s) : Spec(s);
-                case QueryParenthesisExpression p:
-                    return Query(p.QueryExpression) + Tail(p.OrderByClause, null, p.OffsetClause);
-                default:
-                    BinaryQueryExpression b = (BinaryQueryExpression)q;
-                    return Part(b.FirstQueryExpression) + " " + b.BinaryQueryExpressionType.ToString().ToUpperInvariant() + (b.All ? " ALL " : " ") + Part(b.SecondQueryExpression) + Tail(b.OrderByClause, null, b.OffsetClause);
-            }
-        }
-
-        /// <summary>
-        /// UNION 的一边:带 ORDER BY/TOP 的要包成子查询
-        /// </summary>
-        private string Part(QueryExpression q)
-        {
-            bool wrap = q.OrderByClause != null || q is QueryParenthesisExpression || (q is QuerySpecification && ((QuerySpecification)q).TopRowFilter != null);
-            return wrap ? "SELECT * FROM (" + Query(q) + ")" : Query(q);
+            QuerySpecification s = (QuerySpecification)q;
+            return s.ForClause is XmlForClause ? "SELECT " + ForXml(s) : Spec(s);
         }
 
         private string Spec(QuerySpecification s, string list = null)
@@ -99,7 +82,7 @@ namespace SqlServerStandIn
             return "SELECT " + (s.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + (list ?? SelectList(s.SelectElements)) + from + Where(s.WhereClause)
                 + (s.GroupByClause == null ? "" : " GROUP BY " + string.Join(", ", s.GroupByClause.GroupingSpecifications.Select(g => Expr(((ExpressionGroupingSpecification)g).Expression))))
                 + (s.HavingClause == null ? "" : " HAVING " + Bool(s.HavingClause.SearchCondition))
-                + Tail(s.OrderByClause, s.TopRowFilter, s.OffsetClause);
+                + Tail(s.OrderByClause, s.TopRowFilter);
         }
 
         /// <summary>
@@ -132,11 +115,10 @@ namespace SqlServerStandIn
             }));
         }
 
-        private string Tail(OrderByClause order, TopRowFilter top, OffsetClause offset)
+        private string Tail(OrderByClause order, TopRowFilter top)
         {
             return (order == null ? "" : " ORDER BY " + string.Join(", ", order.OrderByElements.Select(o => Expr(o.Expression) + (o.SortOrder == SortOrder.Descending ? " DESC" : ""))))
-                + (top == null ? "" : " LIMIT " + Expr(top.Expression))
-                + (offset == null ? "" : " LIMIT " + Expr(offset.FetchExpression) + " OFFSET " + Expr(offset.OffsetExpression));
+                + (top == null ? "" : " LIMIT " + Expr(top.Expression));
         }
 
         public string Where(WhereClause where)
@@ -254,10 +236,6 @@ namespace SqlServerStandIn
                     return "CASE" + string.Concat(sc.WhenClauses.Select(w => " WHEN " + Bool(w.WhenExpression) + " THEN " + Expr(w.ThenExpression))) + Else(sc.ElseExpression);
                 case SimpleCaseExpression cs:
                     return "CASE " + Expr(cs.InputExpression) + string.Concat(cs.WhenClauses.Select(w => " WHEN " + Expr(w.WhenExpression) + " THEN " + Expr(w.ThenExpression))) + Else(cs.ElseExpression);
-                case CoalesceExpression co:
-                    return "coalesce(" + string.Join(", ", co.Expressions.Select(Expr)) + ")";
-                case NullIfExpression ni:
-                    return "nullif(" + Expr(ni.FirstExpression) + ", " + Expr(ni.SecondExpression) + ")";
             }
             throw new NotSupportedException(e.GetType().Name);
         }
@@ -320,7 +298,7 @@ namespace SqlServerStandIn
             string text = name + "(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + string.Join(", ", f.Parameters.Select(Expr)) + ")";
             if (f.OverClause != null)
             {
-                text += " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(Expr)) : "") + Tail(f.OverClause.OrderByClause, null, null) + ")";
+                text += " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(Expr)) : "") + Tail(f.OverClause.OrderByClause, null) + ")";
             }
             return text;
         }
