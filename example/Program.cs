@@ -2,8 +2,10 @@ using System;
 using System.Data;
 using System.IO;
 using DxbClient;
+using HSExamBusiness.HSStudent;
 using HSExamBusiness.SystemManage;
 using HSExamModel.SystemManage;
+using HSExamModel.TypedDataSet.HSStudent;
 using Microsoft.Web.Services3.Security.Tokens;
 using WseUserTokenValidation;
 
@@ -31,6 +33,31 @@ namespace HSExamExample
             foreach (DataRow row in regionDao.GetList(new CCityregion(), ref paging).Tables[0].Rows)
             {
                 Console.WriteLine("Region {0} {1} {2} parent {3}", row["RegionId"], row["RegionCode"], row["CodeName"], row["ParentRegionId"]);
+            }
+            #endregion
+
+            #region 学生: 报名两个学生并列出
+            DataExchangeBridge.ExecuteSql("INSERT INTO CityOrg (OrgId, ParentOrgId, OrgName, OrgType, Status, RegionId) VALUES (1, NULL, '河池市招生办', 1, 1, 1), (2, 1, '金城江区教育局', 2, 1, 2), (11, 2, '金城江中学', 3, 1, 2)");
+            DataExchangeBridge.ExecuteSql("INSERT INTO School (OrgId, InnerSchoolCode, SchoolName) VALUES (11, 7, '金城江中学') INSERT INTO Grade (GradeId, SchoolId) VALUES (1, 11) INSERT INTO Class (ClassId, GradeId, ClassName, ClassCode) VALUES (1, 1, '初三(1)班', '4512020070301')");
+            HSStudentHelper studentHelper = new HSStudentHelper();
+            foreach (string name in new[] { "张三", "李四" })
+            {
+                HighSchoolStudentEntity hs = new HighSchoolStudentEntity();
+                HighSchoolStudentEntity.HighSchoolStudentRow hsRow = hs.HighSchoolStudent.NewHighSchoolStudentRow();
+                hsRow.StudentId = "";
+                hsRow.OrgId = 11;
+                hs.HighSchoolStudent.AddHighSchoolStudentRow(hsRow);
+                StudentInfor stu = new StudentInfor();
+                StudentInfor.StudentRow stuRow = stu.Student.NewStudentRow();
+                stuRow.StudentId = "";
+                stuRow.ClassId = 1;
+                stuRow.StudentName = name;
+                stu.Student.AddStudentRow(stuRow);
+                Console.WriteLine("SaveHSStudent {0}: {1}, sign-up code {2}, student code {3}", name, studentHelper.SaveHSStudent(hs, stu), hsRow.SignUpCode, stuRow.StudentCode);
+            }
+            foreach (DataRow row in studentHelper.GetStudentDetailBySchoolOrClass(11, 0, 0, "", 101).Rows)
+            {
+                Console.WriteLine("Student {0}", row["StudentName"]);
             }
             #endregion
 

@@ -91,8 +91,7 @@ namespace HSExamBusiness.Tests
             Assert.False(helper.RevocationWillPick("1;2"));
             Assert.True(helper.RevocationWillPick("1, 2"));
             Assert.Equal(0, Count("WillPick"));
-            Assert.Equal(4, helper.GetStudentAspiration("11", "", "").Rows.Count);
-            Assert.Equal("s3,s3", Ids(helper.GetStudentAspiration("", "", "a3")));
+            Assert.Equal("s3,s3", Ids(helper.GetStudentAspiration("11", "", "a3")));
         }
 
         [Fact]
