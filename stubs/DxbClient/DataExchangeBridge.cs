@@ -257,7 +257,7 @@ namespace DxbClient
             DataSet ds = new DataSet();
             foreach (string sql in sqls)
             {
-                ds.Tables.Add(ExecuteDataTable(sql).Copy());
+                ds.Tables.Add(ExecuteDataTable(sql));
             }
             return ds;
         }
