@@ -157,6 +157,9 @@ namespace HSExamBusiness.Tests
             Assert.Contains("<orgnode FrameworkId=\"2\" FrameworkName=\"区\" ClickEvent=\"javascript:SelNode('2','区');\">", tree);
             Assert.Equal("<orgnode FrameworkId=\"1\"><orgnode FrameworkId=\"2\"><orgnode FrameworkId=\"3\" /></orgnode></orgnode>", Ids(tree));
             Assert.Equal("", new OrgFrameworkTree().GetTreeXmlString(9));
+
+            Sql("INSERT INTO OrgFramework (FrameworkId, FrameworkName, ParentFrameworkId, OrgId) VALUES (12, '金城江', 1, 20), (121, '一中', 12, 21), (122, '二中', 12, 22)");
+            Assert.Equal("<orgnode FrameworkId=\"12\"><orgnode FrameworkId=\"121\" /><orgnode FrameworkId=\"122\" /></orgnode>", Ids(new OrgFrameworkTree().GetTreeXmlString(20)));
         }
 
         /// <summary>

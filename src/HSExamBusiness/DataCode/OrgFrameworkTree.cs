@@ -51,7 +51,7 @@ namespace HSExamBusiness.DataCode
 
                 this._doc.AppendChild(fwNode);
 
-                this.BuildTreeNode(orgID, fwNode);
+                this.BuildTreeNode(Convert.ToInt32(orgTab[0]["FrameworkId"].ToString()), fwNode);
             }
         }
 
