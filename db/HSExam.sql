@@ -289,6 +289,7 @@ CREATE TABLE Student (
     SexTypeCode int NULL,
     Birthday datetime NULL,
     CorrespondAddress nvarchar(100) NULL,
+    Nation nvarchar(20) NULL,
     Photo image NULL
 )
 GO
@@ -332,7 +333,8 @@ CREATE TABLE StudentFamilyMember (
     StudentId varchar(32) NOT NULL,
     MemberName nvarchar(20) NULL,
     ContactTel varchar(20) NULL,
-    HouseholdAddress nvarchar(100) NULL
+    HouseholdAddress nvarchar(100) NULL,
+    UnitName nvarchar(50) NULL
 )
 GO
 CREATE TABLE StudentResume (
@@ -1258,8 +1260,8 @@ CREATE PROCEDURE ROSTERDATAQUERY
 AS
 BEGIN
     SELECT ROW_NUMBER() OVER (ORDER BY H.SignUpCode) AS SERIAL, H.SignUpCode AS SIGNUPCODE, H.ArchiveCode AS ARCHIVECODE, S.StudentName AS STUDENTNAME,
-        X.CodeName AS SEX, S.Birthday AS BIRTHDAY, '' AS NATION, T.CodeName AS STUTYPE, O.SchoolName AS SCHOOLNAME, C.ClassName AS CLASSNAME,
-        F.MemberName, '' AS UnitName, F.ContactTel AS ProfessionCodeName, S.CorrespondAddress AS HOMEADDRESS, F.HouseholdAddress,
+        X.CodeName AS SEX, S.Birthday AS BIRTHDAY, S.Nation AS NATION, T.CodeName AS STUTYPE, O.SchoolName AS SCHOOLNAME, C.ClassName AS CLASSNAME,
+        F.MemberName, F.UnitName AS UnitName, F.ContactTel AS ProfessionCodeName, S.CorrespondAddress AS HOMEADDRESS, F.HouseholdAddress,
         '' AS POST, F.ContactTel AS TEL, H.ISAREASTUDENT AS AREASTU, '' AS POLITICAL, '' AS HEALTH, '' AS AREATYPE, H.VALIDATEAREATYPE
     FROM HighSchoolStudent H
     JOIN Student S ON S.StudentId = H.StudentId

@@ -200,13 +200,20 @@ namespace HSExamBusiness.Tests
         public void RostersRenameAndDropColumnsAndCount()
         {
             Seed(true);
-            Sql("INSERT INTO SchoolScholingLength (OrgId, SchoolingLengthCode) VALUES (11, 2), (12, 2) INSERT INTO StudentFamilyMember (StudentId, MemberName) VALUES ('a', '张父')");
+            Sql("INSERT INTO SchoolScholingLength (OrgId, SchoolingLengthCode) VALUES (11, 2), (12, 2) UPDATE Student SET Nation = '壮族' WHERE StudentId = 'a'");
+            HSFamily family = new HSFamily();
+            HSFamily.StudentFamilyMemberRow parent = family.StudentFamilyMember.NewStudentFamilyMemberRow();
+            parent.StudentId = "a";
+            parent.MemberName = "张父";
+            parent["UnitName"] = "金城江电厂";
+            family.StudentFamilyMember.AddStudentFamilyMemberRow(parent);
+            new HighStudentFamilyAndResume().SaveHSFamily(family);
             Roster roster = new Roster();
 
             DataTable data = roster.GetRosterData(11, 0, 0);
             Assert.Equal("中考报名号,准考证号,姓名,性别,出生日期,民族,考生类别,所在学校,班级,家长姓名,家长工作单位,联系电话,家庭地址,邮政编码",
                 string.Join(",", data.Columns.Cast<DataColumn>().Select(col => col.ColumnName)));
-            Assert.Equal("000730001 张三 一中 一班 张父", Row(data.Rows[0], "中考报名号", "姓名", "所在学校", "班级", "家长姓名"));
+            Assert.Equal("000730001 张三 壮族 一中 一班 张父 金城江电厂", Row(data.Rows[0], "中考报名号", "姓名", "民族", "所在学校", "班级", "家长姓名", "家长工作单位"));
             Assert.Equal(2, data.Rows.Count);
 
             DataTable stat = roster.GetStudentStat(11);

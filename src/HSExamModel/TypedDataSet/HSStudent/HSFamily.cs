@@ -30,6 +30,7 @@ namespace HSExamModel.TypedDataSet.HSStudent
                 Columns.Add("MemberName", typeof(string));
                 Columns.Add("ContactTel", typeof(string));
                 Columns.Add("HouseholdAddress", typeof(string));
+                Columns.Add("UnitName", typeof(string));
             }
 
             public DataColumn FamilyMemberIdColumn { get { return Columns["FamilyMemberId"]; } }

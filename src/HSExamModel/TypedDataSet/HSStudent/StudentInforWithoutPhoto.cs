@@ -32,6 +32,7 @@ namespace HSExamModel.TypedDataSet.HSStudent
                 Columns.Add("SexTypeCode", typeof(int));
                 Columns.Add("Birthday", typeof(DateTime));
                 Columns.Add("CorrespondAddress", typeof(string));
+                Columns.Add("Nation", typeof(string));
             }
 
             public DataColumn StudentIdColumn { get { return Columns["StudentId"]; } }
