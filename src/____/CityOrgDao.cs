@@ -68,10 +68,12 @@ namespace HSExamBusiness.SystemManage
              CityOrg dParameter = new CityOrg();
             DbCommand dcmd = GetStoredProcCommand("p_FindCityOrgByOrgId");
             AddInParameter(dcmd, "OrgId", DbType.Int32, orgId);
-            IDataReader reader = ExecuteReader(dcmd);
-            if (reader.Read())
+            using (IDataReader reader = ExecuteReader(dcmd))
             {
-                dParameter = ConvertDataRowToCityOrg(reader);
+                if (reader.Read())
+                {
+                    dParameter = ConvertDataRowToCityOrg(reader);
+                }
             }
             return dParameter;
         }

@@ -160,6 +160,12 @@ namespace HSExamBusiness.Tests
 
             Sql("INSERT INTO OrgFramework (FrameworkId, FrameworkName, ParentFrameworkId, OrgId) VALUES (12, '金城江', 1, 20), (121, '一中', 12, 21), (122, '二中', 12, 22)");
             Assert.Equal("<orgnode FrameworkId=\"12\"><orgnode FrameworkId=\"121\" /><orgnode FrameworkId=\"122\" /></orgnode>", Ids(new OrgFrameworkTree().GetTreeXmlString(20)));
+
+            // A name with a quote stays one script string; the same tree can be asked for twice.
+            Sql("INSERT INTO OrgFramework (FrameworkId, FrameworkName, ParentFrameworkId, OrgId) VALUES (123, 'St John''s', 12, 23)");
+            OrgFrameworkTree again = new OrgFrameworkTree();
+            Assert.Contains("ClickEvent=\"javascript:SelNode('123','St John\\u0027s');\"", again.GetTreeXmlString(20));
+            Assert.Equal("<orgnode FrameworkId=\"121\" />", Ids(again.GetTreeXmlString(21)));
         }
 
         /// <summary>
@@ -188,6 +194,14 @@ namespace HSExamBusiness.Tests
             Sql("INSERT INTO CityOrg (OrgId, ParentOrgId, OrgName, OrgType, Status, RegionId) VALUES (6, 1, '三高', 3, 1, 1)");
             Assert.Equal("三高", Single(helper.GetSymeZoEduSchools().Tables[0])["SchoolName"]);
             Assert.Equal(4, helper.GetEduByOrgType(3).Tables[0].Rows.Count);
+
+            // A county lists only its own schools.
+            Sql("INSERT INTO CityOrg (OrgId, ParentOrgId, OrgName, OrgType, Status, RegionId) VALUES (7, 1, '宜州', 2, 1, 1), (8, 7, '宜高', 3, 1, 1)");
+            Sql("INSERT INTO OrgFramework (FrameworkId, FrameworkName, ParentFrameworkId, OrgId) VALUES (4, '宜州', 1, 7)");
+            Sql("INSERT INTO School (OrgId, InnerSchoolCode, SchoolName) VALUES (8, 4, '宜高')");
+            Sql("INSERT INTO SchoolScholingLength (OrgId, SchoolingLengthCode) VALUES (8, 3)");
+            Assert.Equal(new object[] { "一高", "二高" }, Array.ConvertAll(new SchoolStructureHelper().GetBelongSchools(2, 3).Tables[0].Select(), r => r["SchoolName"]));
+            Assert.Equal("宜高", Single(new SchoolStructureHelper().GetBelongSchools(4, 3).Tables[0])["SchoolName"]);
         }
     }
 }

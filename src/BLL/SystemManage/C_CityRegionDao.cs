@@ -116,8 +116,8 @@ namespace HSExamBusiness.SystemManage
             AddOutParameter(cmd, "RecordCount", DbType.Int32, 6);
             DataSet ds = new DataSet(); 
             ds = ExecuteDataSet(cmd);
-            paging.PageCount = Convert.ToInt16(cmd.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(cmd.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(cmd.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(cmd.Parameters["@RecordCount"].Value.ToString());
             return ds;
         }
         /// <summary>
@@ -156,8 +156,8 @@ namespace HSExamBusiness.SystemManage
             AddOutParameter(cmd, "RecordCount", DbType.Int32, 6);
             DataSet ds = new DataSet();
             ds = ExecuteDataSet(cmd);
-            paging.PageCount = Convert.ToInt16(cmd.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(cmd.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(cmd.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(cmd.Parameters["@RecordCount"].Value.ToString());
             return ds;
         }
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Web;
 using System.Xml;
 using System.Transactions;
 
@@ -51,6 +52,7 @@ namespace HSExamBusiness.DataCode
                 catch
                 {
                     dxb.GetDxbInstance.TransactionRollback();
+                    throw;
                 }
             }
 
@@ -64,7 +66,7 @@ namespace HSExamBusiness.DataCode
                 XmlNode orgNode = this._doc.CreateNode(XmlNodeType.Element, GetNodeName(orgTab[0]["OrgType"].ToString()), "");
                 orgNode.Attributes.Append(this._doc.CreateAttribute("OrgId")).Value = orgTab[0]["OrgId"].ToString();
                 orgNode.Attributes.Append(this._doc.CreateAttribute("OrgName")).Value = orgTab[0]["OrgName"].ToString();
-                orgNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", orgTab[0]["OrgId"].ToString(), orgTab[0]["OrgName"].ToString());
+                orgNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", orgTab[0]["OrgId"].ToString(), HttpUtility.JavaScriptStringEncode(orgTab[0]["OrgName"].ToString()));
 
                 this._doc.AppendChild(orgNode);
 
@@ -81,7 +83,7 @@ namespace HSExamBusiness.DataCode
                 childOrgNode = this._doc.CreateNode(XmlNodeType.Element, GetNodeName(childOrgTab["OrgType"].ToString()), "");
                 childOrgNode.Attributes.Append(this._doc.CreateAttribute("OrgId")).Value = childOrgTab["OrgId"].ToString();
                 childOrgNode.Attributes.Append(this._doc.CreateAttribute("OrgName")).Value = childOrgTab["OrgName"].ToString();
-                childOrgNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", childOrgTab["OrgId"].ToString(), childOrgTab["OrgName"].ToString());
+                childOrgNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", childOrgTab["OrgId"].ToString(), HttpUtility.JavaScriptStringEncode(childOrgTab["OrgName"].ToString()));
 
                 orgNode.AppendChild(childOrgNode);
 
@@ -91,6 +93,7 @@ namespace HSExamBusiness.DataCode
 
         public string GetTreeXmlString(int orgID, int schoolingLength)
         {
+            this._doc.RemoveAll();
             this.GetData(orgID, schoolingLength);
 
             return this._doc.OuterXml;

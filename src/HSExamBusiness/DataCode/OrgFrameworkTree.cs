@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Web;
 using System.Xml;
 
 using DxbClient;
@@ -34,6 +35,7 @@ namespace HSExamBusiness.DataCode
                 catch
                 {
                     dxb.GetDxbInstance.TransactionRollback();
+                    throw;
                 }
             }
 
@@ -47,7 +49,7 @@ namespace HSExamBusiness.DataCode
                 XmlNode fwNode = this._doc.CreateNode(XmlNodeType.Element, "orgnode", "");
                 fwNode.Attributes.Append(this._doc.CreateAttribute("FrameworkId")).Value = orgTab[0]["FrameworkId"].ToString();
                 fwNode.Attributes.Append(this._doc.CreateAttribute("FrameworkName")).Value = orgTab[0]["FrameworkName"].ToString();
-                fwNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", orgTab[0]["FrameworkId"].ToString(), orgTab[0]["FrameworkName"].ToString());
+                fwNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", orgTab[0]["FrameworkId"].ToString(), HttpUtility.JavaScriptStringEncode(orgTab[0]["FrameworkName"].ToString()));
 
                 this._doc.AppendChild(fwNode);
 
@@ -64,7 +66,7 @@ namespace HSExamBusiness.DataCode
                 childFWNode = this._doc.CreateNode(XmlNodeType.Element, "orgnode", "");
                 childFWNode.Attributes.Append(this._doc.CreateAttribute("FrameworkId")).Value = childOrgTab["FrameworkId"].ToString();
                 childFWNode.Attributes.Append(this._doc.CreateAttribute("FrameworkName")).Value = childOrgTab["FrameworkName"].ToString();
-                childFWNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", childOrgTab["FrameworkId"].ToString(), childOrgTab["FrameworkName"].ToString());
+                childFWNode.Attributes.Append(this._doc.CreateAttribute("ClickEvent")).Value = string.Format("javascript:SelNode('{0}','{1}');", childOrgTab["FrameworkId"].ToString(), HttpUtility.JavaScriptStringEncode(childOrgTab["FrameworkName"].ToString()));
 
                 fwNode.AppendChild(childFWNode);
 
@@ -74,6 +76,7 @@ namespace HSExamBusiness.DataCode
 
         public string GetTreeXmlString(int orgID)
         {
+            this._doc.RemoveAll();
             this.GetData(orgID);
 
             return this._doc.OuterXml;

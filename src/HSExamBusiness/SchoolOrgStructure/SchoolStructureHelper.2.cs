@@ -109,6 +109,8 @@ namespace HSExamBusiness.SchoolOrgStructure
                 //从市遍历的时候已经过滤出来的学校
                 foreach (SchoolStructure.SchoolRow sch in this._schoolStruc.School.Rows)
                 {
+                    if (this._schoolStruc.CityOrg.Select(string.Format("OrgId = {0} AND ParentOrgId = {1}", sch.OrgId, org.OrgId)).Length == 0)
+                        continue;
                     DataRow nr = resTab.NewRow();
                     nr["SchoolOrgID"] = sch.OrgId;
                     nr["SchoolName"] = sch.SchoolName;

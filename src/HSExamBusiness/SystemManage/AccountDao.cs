@@ -96,10 +96,12 @@ namespace HSExamBusiness.SystemManage
             Account model = new Account();
             DbCommand dbCommand = GetStoredProcCommand("p_FindAccountByAccountId");
             AddInParameter(dbCommand, "AccountId", DbType.Int32, accountId);
-            IDataReader dataReader = ExecuteReader(dbCommand);
-            if (dataReader.Read())
+            using (IDataReader dataReader = ExecuteReader(dbCommand))
             {
-                model = ConvertDataRowToAccount(dataReader);
+                if (dataReader.Read())
+                {
+                    model = ConvertDataRowToAccount(dataReader);
+                }
             }
 
             return model;
@@ -159,8 +161,8 @@ namespace HSExamBusiness.SystemManage
             AddOutParameter(dbCommand, "RecordCount", DbType.Int32, 6);
             DataSet dts = new DataSet();
             dts = ExecuteDataSet(dbCommand);
-            paging.PageCount = Convert.ToInt16(dbCommand.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(dbCommand.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(dbCommand.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(dbCommand.Parameters["@RecordCount"].Value.ToString());
             return dts;
         }
 
@@ -219,8 +221,8 @@ namespace HSExamBusiness.SystemManage
             AddOutParameter(dbCommand, "RecordCount", DbType.Int32, 6);
             DataSet dts = new System.Data.DataSet();
             dts = ExecuteDataSet(dbCommand);
-            paging.PageCount = Convert.ToInt16(dbCommand.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(dbCommand.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(dbCommand.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(dbCommand.Parameters["@RecordCount"].Value.ToString());
             return dts;
         }
 

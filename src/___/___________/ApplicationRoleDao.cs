@@ -75,11 +75,12 @@ namespace HSExamBusiness.SystemManage
 
             AddInParameter(dbCommand, "RoleId", DbType.Int32, roleId);
 
-            IDataReader dataReader = ExecuteReader(dbCommand);
-
-            if (dataReader.Read())
+            using (IDataReader dataReader = ExecuteReader(dbCommand))
             {
-                model = ConvertDataRowToApplicationRole(dataReader);               
+                if (dataReader.Read())
+                {
+                    model = ConvertDataRowToApplicationRole(dataReader);
+                }
             }
 
             return model;
@@ -127,8 +128,8 @@ namespace HSExamBusiness.SystemManage
 
             DataSet ds = new DataSet();
             ds = ExecuteDataSet(dbCommand);
-            paging.PageCount = Convert.ToInt16(dbCommand.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(dbCommand.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(dbCommand.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(dbCommand.Parameters["@RecordCount"].Value.ToString());
 
             return ds;
         }

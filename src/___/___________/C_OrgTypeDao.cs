@@ -72,11 +72,12 @@ namespace HSExamBusiness.SystemManage
 
             AddInParameter(dbCommand, "OrgTypeCode", DbType.Int16, orgTypeCode);
 
-            IDataReader dataReader = ExecuteReader(dbCommand);
-
-            if (dataReader.Read())
+            using (IDataReader dataReader = ExecuteReader(dbCommand))
             {
-                model = ConvertDataRowToC_OrgType(dataReader);               
+                if (dataReader.Read())
+                {
+                    model = ConvertDataRowToC_OrgType(dataReader);
+                }
             }
 
             return model;
@@ -112,8 +113,8 @@ namespace HSExamBusiness.SystemManage
 
             DataSet ds = new DataSet();
             ds = ExecuteDataSet(dbCommand);
-            paging.PageCount = Convert.ToInt16(dbCommand.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(dbCommand.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(dbCommand.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(dbCommand.Parameters["@RecordCount"].Value.ToString());
 
             return ds;
         }

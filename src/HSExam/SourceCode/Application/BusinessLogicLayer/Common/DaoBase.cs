@@ -34,7 +34,7 @@ namespace HSExamBusiness
             }
             catch
             {
-
+                throw;
             }
             return cmd;
         }
@@ -52,7 +52,7 @@ namespace HSExamBusiness
             }
             catch
             {
-
+                throw;
             }
         }
 
@@ -64,7 +64,7 @@ namespace HSExamBusiness
             }
             catch
             {
-
+                throw;
             }
         }
         protected DataSet ExecuteDataSet(DbCommand cmd)

@@ -55,10 +55,12 @@ namespace HSExamBusiness.SystemManage
             ApplicationKind model = new ApplicationKind();
             DbCommand dbCommand = GetStoredProcCommand("p_FindApplicationKindByAppId");
 			AddInParameter(dbCommand, "AppId", System.Data.DbType.Int32, appId);
-			IDataReader dr=ExecuteReader(dbCommand);
-			if (dr.Read())
+			using (IDataReader dr=ExecuteReader(dbCommand))
 			{
-				model = ConvertDataRowToApplicationKind(dr);
+				if (dr.Read())
+				{
+					model = ConvertDataRowToApplicationKind(dr);
+				}
 			}
 			return model;
 		}
@@ -88,8 +90,8 @@ namespace HSExamBusiness.SystemManage
             AddOutParameter(dbCommand, "RecordCount", DbType.Int32, 6);
             DataSet ds = new DataSet();
             ds = ExecuteDataSet(dbCommand);
-            paging.PageCount = Convert.ToInt16(dbCommand.Parameters["@PageCount"].Value.ToString());
-            paging.RecordCount = Convert.ToInt16(dbCommand.Parameters["@RecordCount"].Value.ToString());
+            paging.PageCount = Convert.ToInt32(dbCommand.Parameters["@PageCount"].Value.ToString());
+            paging.RecordCount = Convert.ToInt32(dbCommand.Parameters["@RecordCount"].Value.ToString());
 
             return ds;
         }
