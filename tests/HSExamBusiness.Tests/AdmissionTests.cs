@@ -111,6 +111,8 @@ namespace HSExamBusiness.Tests
             Assert.Equal("s3", Ids(helper.GetSchoolAuditRecord("0", "", "0", "3", 12, 3, "1")));
             Assert.Equal("s1,s2", Ids(helper.Export("0", "", "0", "", 2, 1, "")));
             Assert.Equal("s3", Ids(helper.Export("0007", "H2", "01", "3", 12, 3, "1")));
+            Assert.Equal("s3", Ids(helper.GetSchoolAuditRecord("0", "", "0", "4", 11, 3, "")));
+            Assert.Equal("s3", Ids(helper.Export("0", "", "0", "4", 11, 3, "")));
         }
 
         [Fact]
@@ -147,6 +149,12 @@ namespace HSExamBusiness.Tests
             Assert.Equal("s2", Ids(helper.PickUpQuery("0", "H1", "01", "a1,a2", "3", "B")));
             Assert.Equal(2, helper.ExportAll("0007", "H1", "", "", "", "B").Rows.Count);
             Assert.Single(helper.ExportStudentInfoAndWillAndHistory("0", "", "01", "a1", "2", "").Rows);
+
+            // s2 is admitted on another batch and order; the newest comment is empty.
+            Sql("INSERT INTO HighSchoolStudentWill (StudentId, BatchCode, HighSchoolMatriculateTypeCode, WillOrder) VALUES ('s2', '02', 'H2', 2); INSERT INTO WillPick (StudentWillID, HighSchoolMatriculateTypeCode, Status) VALUES (5, 'H2', 3)");
+            Assert.Equal("s1", Ids(helper.GetStudentWillPick("0", "H1", "01", "1")));
+            Sql("INSERT INTO AuditRecord (BatchCode, HighSchoolMatriculateTypeCode, WillOrder, AuditStatus, [Desc], AuditTime, AuditRecordType) VALUES ('01', 'H1', 1, 0, NULL, '2026-07-04', 2)");
+            Assert.Null(helper.GetAuditRecordComment("01", "H1"));
         }
 
         [Fact]

@@ -171,6 +171,7 @@ namespace HSExamBusiness.Tests
             Assert.Equal("s2", results.FinHighSchoolStudentIdByArchiveCode("100000002"));
             Assert.Null(results.FinHighSchoolStudentIdByArchiveCode("100000009"));
             Assert.Equal("2", results.FinSubjectIdByName("数学"));
+            Assert.Null(results.FinSubjectIdByName("物理"));
 
             Assert.True(results.InsertStudentExamResult(Table("ExamScore,StudentId,SubjectId,ExamResult", new object[] { 100, "s1", 1, "A" }, new object[] { 90, "s1", 2, "B" })));
             Assert.True(results.InsertStudentScore(Table("Id,Total", new object[] { "s1", 500 }, new object[] { "s2", 480 })));

@@ -143,7 +143,7 @@ namespace HSExamBusiness.Tests
             Assert.Equal("-1:,1:河池,2:金城江", string.Join(",", regions.Rows.Cast<DataRow>().Select(r => r["REGIONID"] + ":" + r["REGIONNAME"])));
             Assert.Equal("高二组:3::0,高一组:3::1,初一组:2:金城江:1,初二组:2::1",
                 string.Join(",", groups.Tables["SchoolGroups"].Rows.Cast<DataRow>().Select(r => r["groupname"] + ":" + r["grouptype"] + ":" + r["groupregion"] + ":" + r["groupstatus"])));
-            Assert.Equal(2, groups.Tables["GroupType"].Rows.Count);
+            Assert.Equal("3:高中组,2:初中组", string.Join(",", groups.Tables["GroupType"].Rows.Cast<DataRow>().Select(r => r["grouptypeid"] + ":" + r["grouptypename"])));
 
             Assert.Equal(2, grouping.GetEnrolleeGroupsByEnrollerGroupID(1).Tables[0].Rows.Count);
             Assert.Empty(grouping.GetEnrolleeGroupsByEnrollerGroupID(9).Tables[0].Rows);

@@ -95,6 +95,16 @@ namespace HSExamBusiness.Tests
             Assert.True(h.UpdateHSStudent(e, s));
             Assert.Equal("金城江中学", new HSStudentHelper().GetHSStudentByID(id).HighSchoolStudent[0].GraduateSchoolName);
             Assert.Equal("张三丰", new HSStudentHelper().GetStudentByID(id).Student[0].StudentName);
+
+            // The student code stays while the class stays, and follows a new class.
+            s = h.GetStudentByID(id);
+            s.Student[0].StudentName = "张三";
+            Assert.True(h.UpdateHSStudent(h.GetHSStudentByID(id), s));
+            Assert.Equal("4512020070301001", new HSStudentHelper().GetStudentByID(id).Student[0].StudentCode);
+            s = h.GetStudentByID(id);
+            s.Student[0].ClassId = 2;
+            Assert.True(h.UpdateHSStudent(h.GetHSStudentByID(id), s));
+            Assert.Equal("4512020080301002", new HSStudentHelper().GetStudentByID(id).Student[0].StudentCode);
         }
 
         [Fact]

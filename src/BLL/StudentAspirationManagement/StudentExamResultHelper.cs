@@ -43,7 +43,7 @@ namespace HSExamBusiness.StudentAspirationManagement
             sps.Add(new SqlParameter("@CodeName", (object)name ?? string.Empty));
             DataTable dt = DataExchangeBridge.ExecuteDataTable(strSql, CommandType.Text, sps);
             string sId = "";
-            sId = dt.Rows[0][0].ToString();
+            sId = dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : null;
 
             return sId;
         }

@@ -106,7 +106,10 @@ namespace HSExamBusiness.HSStudent
         /// <returns></returns>
         public bool UpdateHSStudent(HighSchoolStudentEntity newHS, StudentInfor newStu)
         {
-            newStu.Student[0].StudentCode = "";
+            if (IsChangeClass(newStu.Student[0].StudentCode, newStu.Student[0].ClassId))
+            {
+                newStu.Student[0].StudentCode = NewStudentCode(newStu.Student[0].ClassId);
+            }
 
             if (newHS.HighSchoolStudent[0].RowState == DataRowState.Modified)
             {
@@ -210,6 +213,7 @@ namespace HSExamBusiness.HSStudent
             catch
             {
                 _stuMag.GetStuDxb.TransactionRollback();
+                throw;
             }
 
             int classOrderIndex = 0;

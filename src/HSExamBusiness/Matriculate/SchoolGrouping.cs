@@ -85,7 +85,7 @@ namespace HSExamBusiness.Matriculate
 
             resTab.AcceptChanges();
             nr = resTab.NewRow();
-            nr["grouptypeid"] = 1;
+            nr["grouptypeid"] = 3;
             nr["grouptypename"] = "高中组";
             resTab.Rows.Add(nr);
 

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using DxbClient;
 using HSExamModel.StudentAspirationModel;
 using System.Data;
 using System.Data.SqlClient;
+using System.Transactions;
 
 namespace HSExamBusiness.StudentAspirationManagement
 {
@@ -105,8 +107,12 @@ namespace HSExamBusiness.StudentAspirationManagement
             {
                 try
                 {
-                    copy1.WriteToServer(table); 
-                    copy2.WriteToServer(operationHistory);
+                    using (TransactionScope ts = new TransactionScope())
+                    {
+                        copy1.WriteToServer(table); 
+                        copy2.WriteToServer(operationHistory);
+                        ts.Complete();
+                    }
                 }
                 catch (Exception)
                 {
@@ -202,21 +208,27 @@ namespace HSExamBusiness.StudentAspirationManagement
         /// </summary>
         public DataTable GetSchoolAuditRecord(string eduId, string wiiCode, string batch, string type,int schoolId,int uType,string mType)
         {
+            Collection<SqlParameter> parameters = new Collection<SqlParameter>();
             if (type == "")
             {
                 type = " [Status] in(2,3)";
             }
-            if (type == "3")
+            else if (type == "3")
             {
                 type = " [Status]>=3";
             }
-            if (type == "2")
+            else if (type == "2")
             {
                 type = " [Status]=2";
             }
-            if (type == "5")
+            else if (type == "5")
             {
                 type = " [Status]=5";
+            }
+            else
+            {
+                parameters.Add(new SqlParameter("@Status", type));
+                type = " [Status]=@Status";
             }
 
             string sql = string.Format("select F.StudentWillID,A.StudentId,F.HighSchoolMatriculateTypeCode,StudentName,  "
@@ -273,7 +285,7 @@ namespace HSExamBusiness.StudentAspirationManagement
             }
             sql += "order by E.SubjectOrderScore desc";
             DataTable table = new DataTable();
-            table = DataExchangeBridge.FillDataTable(sql);
+            table = DataExchangeBridge.ExecuteDataTable(sql, CommandType.Text, parameters);
             table.TableName = "StudentWillPick";
             return table;
         }
@@ -282,21 +294,27 @@ namespace HSExamBusiness.StudentAspirationManagement
         /// </summary>
         public DataTable Export(string eduId, string wiiCode, string batch, string type, int schoolId, int uType, string mType)
         {
+            Collection<SqlParameter> parameters = new Collection<SqlParameter>();
             if (type == "")
             {
                 type = " G.[Status] in(2,3)";
             }
-            if (type == "3")
+            else if (type == "3")
             {
                 type = "  G.[Status]>=3";
             }
-            if (type == "2")
+            else if (type == "2")
             {
                 type = "  G.[Status]=2";
             }
-            if (type == "5")
+            else if (type == "5")
             {
                 type = "  G.[Status]=5";
+            }
+            else
+            {
+                parameters.Add(new SqlParameter("@Status", type));
+                type = "  G.[Status]=@Status";
             }
 
             string sql = string.Format("select F.StudentWillID,A.StudentId,F.HighSchoolMatriculateTypeCode,StudentName, "
@@ -352,7 +370,7 @@ namespace HSExamBusiness.StudentAspirationManagement
             }
             sql += "order by E.SubjectOrderScore desc";
             DataTable table = new DataTable();
-            table = DataExchangeBridge.FillDataTable(sql);
+            table = DataExchangeBridge.ExecuteDataTable(sql, CommandType.Text, parameters);
             table.TableName = "Export";
             return table;
         }

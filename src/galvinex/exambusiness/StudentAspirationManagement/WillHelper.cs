@@ -166,7 +166,7 @@ namespace HSExamBusiness.StudentAspirationManagement
                             left join HighSchoolStudentWill F on A.StudentId = F.StudentId left join  dbo.WillPick G on G.StudentWillID=F.StudentWillID 
                             where F.BatchCode='" + SqlEscape(batchCode) + "' and  F.WillOrder ='" + SqlEscape(order) +
                             "' and F.StudentId not in(select StudentId from  HighSchoolStudentWill where StudentWillID in(select StudentWillID from dbo.WillPick where Status<>0) " +
-                            " and BatchCode<>'" + SqlEscape(batchCode) + "' and F.WillOrder<>'" + SqlEscape(order) + "')";
+                            " and BatchCode<>'" + SqlEscape(batchCode) + "' and WillOrder<>'" + SqlEscape(order) + "')";
             sql += " And G.Status>=2 and G.Status<5";
 
             if (zoneCode != "0")
@@ -342,7 +342,7 @@ namespace HSExamBusiness.StudentAspirationManagement
                 " and AuditRecordType = '2' " +
                 " order by AuditTime desc",SqlEscape(code),SqlEscape(batchCode));
             string str= "";
-            str = (String)DataExchangeBridge.ExecuteScalar(sql);
+            str = DataExchangeBridge.ExecuteScalar(sql) as String;
             return str;
         }
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Transactions;
 using HSExamModel.StudentAspirationModel;
 
 namespace HSExamBusiness.StudentAspirationManagement
@@ -148,62 +149,66 @@ and HighSchoolMatriculateType.HighSchoolMatriculateTypeCode
         {
             try
             {
-                foreach (HSExamModel.StudentAspirationModel.HighSchoolMatriculateType model in list)
+                using (TransactionScope ts = new TransactionScope())
                 {
-              
-                int num = 0;
+                    foreach (HSExamModel.StudentAspirationModel.HighSchoolMatriculateType model in list)
+                    {
+                  
+                    int num = 0;
 
-                string strSql0 = string.Format(
-                       @"select count(*) + 
+                    string strSql0 = string.Format(
+                           @"select count(*) + 
  (select count(*) from HighSchoolMatriculateType 
  where HighSchoolMatriculateTypeCode = '{0}' and OrgId = '{1}' and MatriculateTypeId = '{2}') 
  from  HighSchoolMatriculateType where HighSchoolMatriculateTypeCode = '{3}'",
-                        EscapeSql(model.HighSchoolMatriculateTypeCode),
-                        EscapeSql(model.OrgId),EscapeSql(model.MatriculateType.MatriculateTypeID),
-                        EscapeSql(model.HighSchoolMatriculateTypeCode));
-               num = (int)DxbClient.DataExchangeBridge.ExecuteScalar(strSql0);
-                if (num == 1)
-                {
-                    return 1;
-                }
-                if (num == 2)
-                {
-                   
-                    DeleteHighSchoolMatriculateTypeSql(model.HighSchoolMatriculateTypeCode);
-                }
-                string sql1 = string.Format(
-                    @"select HighSchoolMatriculateTypeCode from HighSchoolMatriculateType 
+                            EscapeSql(model.HighSchoolMatriculateTypeCode),
+                            EscapeSql(model.OrgId),EscapeSql(model.MatriculateType.MatriculateTypeID),
+                            EscapeSql(model.HighSchoolMatriculateTypeCode));
+                   num = (int)DxbClient.DataExchangeBridge.ExecuteScalar(strSql0);
+                    if (num == 1)
+                    {
+                        return 1;
+                    }
+                    if (num == 2)
+                    {
+                       
+                        DeleteHighSchoolMatriculateTypeSql(model.HighSchoolMatriculateTypeCode);
+                    }
+                    string sql1 = string.Format(
+                        @"select HighSchoolMatriculateTypeCode from HighSchoolMatriculateType 
  where OrgId = '{0}' and MatriculateTypeId = '{1}'",
-                    EscapeSql(model.OrgId), EscapeSql(model.MatriculateType.MatriculateTypeID));
-                string code = (string)DxbClient.DataExchangeBridge.ExecuteScalar(sql1);
-                if (code != "")
-                {
-                    
-                    DeleteHighSchoolMatriculateTypeSql(code);
-                }
+                        EscapeSql(model.OrgId), EscapeSql(model.MatriculateType.MatriculateTypeID));
+                    string code = (string)DxbClient.DataExchangeBridge.ExecuteScalar(sql1);
+                    if (code != "")
+                    {
+                        
+                        DeleteHighSchoolMatriculateTypeSql(code);
+                    }
 
-                string strSql1 = string.Format(
-                    @"insert into HighSchoolMatriculateType(HighSchoolMatriculateTypeCode, 
+                    string strSql1 = string.Format(
+                        @"insert into HighSchoolMatriculateType(HighSchoolMatriculateTypeCode, 
  OrgId,HighSchoolMatriculateTypeName,MatriculateTypeID) 
  values('{0}','{1}','{2}','{3}')",
-                    EscapeSql(model.HighSchoolMatriculateTypeCode), 
-                    EscapeSql(model.OrgId), 
-                    EscapeSql(model.HighSchoolMatriculateTypeName),EscapeSql(model.MatriculateType.MatriculateTypeID));
+                        EscapeSql(model.HighSchoolMatriculateTypeCode), 
+                        EscapeSql(model.OrgId), 
+                        EscapeSql(model.HighSchoolMatriculateTypeName),EscapeSql(model.MatriculateType.MatriculateTypeID));
 
-                DxbClient.DataExchangeBridge.ExecuteSql(strSql1);
+                    DxbClient.DataExchangeBridge.ExecuteSql(strSql1);
 
-                //插入考试录取分方案和批次
-                for (int i = 0; i < model.MatriculateType.Batchs.Count;i++)
-                {
-                    string strSql2 = string.Format(
-                        @"insert into HighSchoolMatriculateTypeBatch(BatchCode, 
+                    //插入考试录取分方案和批次
+                    for (int i = 0; i < model.MatriculateType.Batchs.Count;i++)
+                    {
+                        string strSql2 = string.Format(
+                            @"insert into HighSchoolMatriculateTypeBatch(BatchCode, 
  HighSchoolMatriculateTypeCode) values('{0}','{1}')",
-                    EscapeSql(model.MatriculateType.Batchs[i].BatchCode), 
-                    EscapeSql(model.HighSchoolMatriculateTypeCode));
-                    DxbClient.DataExchangeBridge.ExecuteSql(strSql2);
-                }
+                        EscapeSql(model.MatriculateType.Batchs[i].BatchCode), 
+                        EscapeSql(model.HighSchoolMatriculateTypeCode));
+                        DxbClient.DataExchangeBridge.ExecuteSql(strSql2);
+                    }
 
-                };
+                    };
+                    ts.Complete();
+                }
 
                 return 0;
             }
@@ -330,28 +335,33 @@ and HighSchoolMatriculateType.HighSchoolMatriculateTypeCode
             int num = 0;
             try
             {
-                string strSql0 = string.Format(@"delete from HighSchoolStudentWill where StudentId = '{0}'", EscapeSql(studentId));
-                DxbClient.DataExchangeBridge.ExecuteSql(strSql0);
-                if (table.Rows.Count == 0)
+                using (TransactionScope ts = new TransactionScope())
                 {
-                    return 1;
-                }
-                string strSql = string.Empty;
-                foreach (DataRow dr in table.Rows)
-                {
-                    strSql = string.Format(
-                        @"insert into HighSchoolStudentWill(StudentId,BatchCode, 
+                    string strSql0 = string.Format(@"delete from HighSchoolStudentWill where StudentId = '{0}'", EscapeSql(studentId));
+                    DxbClient.DataExchangeBridge.ExecuteSql(strSql0);
+                    if (table.Rows.Count == 0)
+                    {
+                        ts.Complete();
+                        return 1;
+                    }
+                    string strSql = string.Empty;
+                    foreach (DataRow dr in table.Rows)
+                    {
+                        strSql = string.Format(
+                            @"insert into HighSchoolStudentWill(StudentId,BatchCode, 
  HighSchoolMatriculateTypeCode,WillOrder,FillTime,FillUserID) 
  values('{0}','{1}','{2}','{3}','{4}','{5}')",
-                    EscapeSql(dr["StudentId"]), EscapeSql(dr["BatchCode"]),
-                    EscapeSql(dr["HighSchoolMatriculateTypeCode"]),
-                    EscapeSql(dr["WillOrder"]), EscapeSql(dr["FillTime"]), EscapeSql(dr["FillUserID"]));
-                    num =DxbClient.DataExchangeBridge.ExecuteSql(strSql);
+                        EscapeSql(dr["StudentId"]), EscapeSql(dr["BatchCode"]),
+                        EscapeSql(dr["HighSchoolMatriculateTypeCode"]),
+                        EscapeSql(dr["WillOrder"]), EscapeSql(dr["FillTime"]), EscapeSql(dr["FillUserID"]));
+                        num =DxbClient.DataExchangeBridge.ExecuteSql(strSql);
 
-                    if (num < 1)
-                    {
-                        return 0;
+                        if (num < 1)
+                        {
+                            return 0;
+                        }
                     }
+                    ts.Complete();
                 }
             }
             catch (Exception ex)
@@ -545,28 +555,33 @@ and HighSchoolMatriculateType.HighSchoolMatriculateTypeCode
             int num = 0;
             try
             {
-                string strSql0 = string.Format(@"delete from VocationalWill where ArchiveCode = '{0}'", EscapeSql(archiveCode));
-                DxbClient.DataExchangeBridge.ExecuteSql(strSql0);
-                if (table.Rows.Count == 0)
+                using (TransactionScope ts = new TransactionScope())
                 {
-                    return 1;
-                }
-                string strSql = string.Empty;
-                foreach (DataRow dr in table.Rows)
-                {
-                    strSql = string.Format(
-                        @"insert into VocationalWill(ArchiveCode,StudentName,
+                    string strSql0 = string.Format(@"delete from VocationalWill where ArchiveCode = '{0}'", EscapeSql(archiveCode));
+                    DxbClient.DataExchangeBridge.ExecuteSql(strSql0);
+                    if (table.Rows.Count == 0)
+                    {
+                        ts.Complete();
+                        return 1;
+                    }
+                    string strSql = string.Empty;
+                    foreach (DataRow dr in table.Rows)
+                    {
+                        strSql = string.Format(
+                            @"insert into VocationalWill(ArchiveCode,StudentName,
  GraduateSchoolName,SchoolName,Sort) 
  values('{0}','{1}','{2}','{3}','{4}')",
-                    EscapeSql(dr["ArchiveCode"]), EscapeSql(dr["StudentName"]),
-                    EscapeSql(dr["GraduateSchoolName"]),
-                    EscapeSql(dr["SchoolName"]), EscapeSql(dr["Sort"]));
-                    num = DxbClient.DataExchangeBridge.ExecuteSql(strSql);
+                        EscapeSql(dr["ArchiveCode"]), EscapeSql(dr["StudentName"]),
+                        EscapeSql(dr["GraduateSchoolName"]),
+                        EscapeSql(dr["SchoolName"]), EscapeSql(dr["Sort"]));
+                        num = DxbClient.DataExchangeBridge.ExecuteSql(strSql);
 
-                    if (num < 1)
-                    {
-                        return 0;
+                        if (num < 1)
+                        {
+                            return 0;
+                        }
                     }
+                    ts.Complete();
                 }
             }
             catch (Exception ex)
