@@ -192,7 +192,7 @@ namespace HSExamBusiness.Tests
             Sql("INSERT INTO Class (ClassId, GradeId, ClassName) VALUES (2, 1, '初三2班'), (1, 1, '初三1班'), (3, 2, '初二1班')");
             Assert.Equal(new object[] { "初三1班", "初三2班" }, Array.ConvertAll(helper.GetAllClassOfMiddleSchoolGrade3(5).Select(), r => r["CLASSNAME"]));
             Sql("INSERT INTO CityOrg (OrgId, ParentOrgId, OrgName, OrgType, Status, RegionId) VALUES (6, 1, '三高', 3, 1, 1)");
-            Assert.Equal("三高", Single(helper.GetSymeZoEduSchools().Tables[0])["SchoolName"]);
+            Assert.Equal("三高", Single(helper.GetCityEduSchools().Tables[0])["SchoolName"]);
             Assert.Equal(4, helper.GetEduByOrgType(3).Tables[0].Rows.Count);
 
             // A county lists only its own schools.

@@ -143,8 +143,8 @@ namespace HSExamBusiness.Tests
             Assert.Equal(new byte[] { 1, 2 }, photos.Rows[0]["Photo"]);
             Assert.Equal(3, photos.Rows.Count);
             Assert.Equal(2, h.GetStudentsBySchoolByOrgID(11).Rows.Count);
-            Assert.Equal(3, h.GetStudentByIfAgroSingletonOrIfAgroTwoDauLigation(2).Rows.Count);
-            Assert.Equal(8, h.GetStudentByIfAgroSingletonOrIfAgroTwoDauLigation(0).Rows[2]["InnerSchoolCode"]);
+            Assert.Equal(3, h.GetHighSchoolStudentForSchoolByOrgId(2).Rows.Count);
+            Assert.Equal(8, h.GetHighSchoolStudentForSchoolByOrgId(0).Rows[2]["InnerSchoolCode"]);
 
             DataTable stat = h.StatisticsStudentPhoto();
             Assert.Equal("一中 2 1 1", Row(stat.Rows[0], "SchoolName", "Total", "NoPhoto", "HasPhoto"));

@@ -524,7 +524,7 @@ namespace HSExamBusiness.HSStudent
         /// </summary>
         /// <param name="orgId"></param>
         /// <returns></returns>
-        public DataTable GetStudentByIfAgroSingletonOrIfAgroTwoDauLigation(int orgId)
+        public DataTable GetHighSchoolStudentForSchoolByOrgId(int orgId)
         {
             string sql = string.Format("select * from dbo.V_HighSchoolStudentForSchool order by InnerSchoolCode");
             if (orgId != 0)

@@ -134,7 +134,7 @@ namespace HSExamBusiness.SchoolOrgStructure
         /// 获取市教育局及市属学校表
         /// </summary>
         /// <returns></returns>
-        public DataSet GetSymeZoEduSchools()
+        public DataSet GetCityEduSchools()
         {
             string sql = "SELECT ORGID AS SchoolOrgID,ORGNAME AS SchoolName "
                 + " FROM CITYORG WHERE PARENTORGID = 1 AND ORGTYPE = 3";
