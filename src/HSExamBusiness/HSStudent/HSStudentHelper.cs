@@ -350,9 +350,9 @@ namespace HSExamBusiness.HSStudent
             if (newStu.Student.Count > 0 && newStu.Student[0].StudentCode != string.Empty 
                 && newStu.Student[0].RowState == DataRowState.Added)
             {
-                using (DataExchangeBridge hsMag = new DataExchangeBridge(new ConnectionManager(CommonData.StudentStatusConnection)))
+                using (DataExchangeBridge dxb = new DataExchangeBridge(new ConnectionManager(CommonData.StudentStatusConnection)))
                 {
-                    object count = hsMag.GetDxbInstance.ExecuteTransactionScalar(string.Format("select count(*) from Student where StudentCode = '{0}'", EscapeSqlLiteral(newStu.Student[0].StudentCode)));
+                    object count = dxb.GetDxbInstance.ExecuteTransactionScalar(string.Format("select count(*) from Student where StudentCode = '{0}'", EscapeSqlLiteral(newStu.Student[0].StudentCode)));
                     if (Convert.ToInt32(count) > 0)
                     {
                         return false;

@@ -218,24 +218,24 @@ namespace HSExamBusiness.Matriculate
         {
             FormatParameterName formatName = new FormatParameterName();
             string queryString = string.Empty;
-            string _Name1 = "ARCHIVECODE";
-            string _Name2 = "STUDENTNAME";
+            string archiveCodeParam = "ARCHIVECODE";
+            string studentNameParam = "STUDENTNAME";
             Collection<IDataParameter> parameterList = new Collection<IDataParameter>();
             IDataParameter parameter;
             if (archive != null && archive.Length > 0)
             {                
-                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE ARCHIVECODE LIKE {0}", formatName.BuildSqlParameterName(_Name1));
+                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE ARCHIVECODE LIKE {0}", formatName.BuildSqlParameterName(archiveCodeParam));
                 parameter = DataExchangeBridge.QueryParameter;
-                parameter.ParameterName = formatName.BuildSqlParameterName(_Name1);
+                parameter.ParameterName = formatName.BuildSqlParameterName(archiveCodeParam);
                 parameter.Value = string.Format("{0}%", archive);
                 parameterList.Clear();
                 parameterList.Add(parameter);
             }
             if (stuName != null && stuName.Length > 0)
             {
-                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE STUDENTNAME LIKE {0}", formatName.BuildSqlParameterName(_Name2));
+                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE STUDENTNAME LIKE {0}", formatName.BuildSqlParameterName(studentNameParam));
                 parameter = DataExchangeBridge.QueryParameter;
-                parameter.ParameterName = formatName.BuildSqlParameterName(_Name2);
+                parameter.ParameterName = formatName.BuildSqlParameterName(studentNameParam);
                 parameter.Value = string.Format("{0}%", stuName);
                 parameterList.Clear();
                 parameterList.Add(parameter);
@@ -243,14 +243,14 @@ namespace HSExamBusiness.Matriculate
             //姓名+档案号
             if (archive != null && archive.Length > 0 && stuName != null && stuName.Length > 0)
             {
-                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE ARCHIVECODE LIKE {0} AND STUDENTNAME LIKE {1}", formatName.BuildSqlParameterName(_Name1), formatName.BuildSqlParameterName(_Name2));
+                queryString = string.Format("SELECT TOP(30) * FROM V_MATRI_SEARCH_STUDENT WHERE ARCHIVECODE LIKE {0} AND STUDENTNAME LIKE {1}", formatName.BuildSqlParameterName(archiveCodeParam), formatName.BuildSqlParameterName(studentNameParam));
                 parameterList.Clear();
                 parameter = DataExchangeBridge.QueryParameter;
-                parameter.ParameterName = formatName.BuildSqlParameterName(_Name1);
+                parameter.ParameterName = formatName.BuildSqlParameterName(archiveCodeParam);
                 parameter.Value = string.Format("{0}%", archive);
                 parameterList.Add(parameter);
                 parameter = DataExchangeBridge.QueryParameter;
-                parameter.ParameterName = formatName.BuildSqlParameterName(_Name2);
+                parameter.ParameterName = formatName.BuildSqlParameterName(studentNameParam);
                 parameter.Value = string.Format("{0}%", stuName);
                 parameterList.Add(parameter);
             }
@@ -286,11 +286,11 @@ namespace HSExamBusiness.Matriculate
         {
             string strSql = string.Format("SELECT RECRUITTYPECODE, PLANNUM FROM SCHOOLRECRUITTYPEPLAN WHERE ORGID = {0}", orgid);
             string statSql = string.Format("SELECT COUNT(*) FROM STUDENTWILL WHERE STATUS = 1 AND ORGID = {0}", orgid);
-            object dt = DataExchangeBridge.ExecuteScalar(statSql);
+            object statNum = DataExchangeBridge.ExecuteScalar(statSql);
             DataTable table = DataExchangeBridge.ExecuteDataTable(strSql);
             DataRow newRow = table.NewRow();
             newRow["RECRUITTYPECODE"] = "0";
-            newRow["PLANNUM"] = dt;
+            newRow["PLANNUM"] = statNum;
             table.Rows.InsertAt(newRow, 0);
             table.AcceptChanges();
             return table;

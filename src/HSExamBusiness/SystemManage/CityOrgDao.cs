@@ -65,17 +65,17 @@ namespace HSExamBusiness.SystemManage
         /// <returns>机构信息</returns>
          public CityOrg GetModel(int orgId)
         {
-             CityOrg dParameter = new CityOrg();
+             CityOrg model = new CityOrg();
             DbCommand dcmd = GetStoredProcCommand("p_FindCityOrgByOrgId");
             AddInParameter(dcmd, "OrgId", DbType.Int32, orgId);
             using (IDataReader reader = ExecuteReader(dcmd))
             {
                 if (reader.Read())
                 {
-                    dParameter = ConvertDataRowToCityOrg(reader);
+                    model = ConvertDataRowToCityOrg(reader);
                 }
             }
-            return dParameter;
+            return model;
         }
 
         /// <summary>

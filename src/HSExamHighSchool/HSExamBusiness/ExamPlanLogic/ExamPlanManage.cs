@@ -205,8 +205,8 @@ namespace HSExamBusiness.ExamPlanLogic
                         HighSchoolStudentEntity.HighSchoolStudentRow tempStu = stuStates[nowIndex++];
                         seatRow.StudentId = tempStu.StudentId;
                         string schoolSql = string.Format("select InnerSchoolCode from School where OrgId = '{0}'", expoint.OrgId);
-                        string schoolScode = GetStuDxb.ExecuteTransactionScalar(schoolSql).ToString();
-                        string stuCode = string.Format("{0:D2}{1:D2}{2:D2}", int.Parse(schoolScode), roomRow.ExamRoomID, seatRow.SeatNo);
+                        string innerSchoolCode = GetStuDxb.ExecuteTransactionScalar(schoolSql).ToString();
+                        string stuCode = string.Format("{0:D2}{1:D2}{2:D2}", int.Parse(innerSchoolCode), roomRow.ExamRoomID, seatRow.SeatNo);
                         tempStu.ArchiveCode = stuCode;
                     }
                 }
@@ -391,8 +391,8 @@ namespace HSExamBusiness.ExamPlanLogic
             SaveAllHSEntityData();
 
             string schoolSql = string.Format("select InnerSchoolCode from School where OrgId = '{0}'", expoint.OrgId);
-            string schoolScode = GetStuDxb.ExecuteTransactionScalar(schoolSql).ToString();
-            string studentWarrantNo = string.Format("{0:D2}{1:D2}{2:D2}", int.Parse(schoolScode), room.ExamRoomID, newSeat.SeatNo);
+            string innerSchoolCode = GetStuDxb.ExecuteTransactionScalar(schoolSql).ToString();
+            string studentWarrantNo = string.Format("{0:D2}{1:D2}{2:D2}", int.Parse(innerSchoolCode), room.ExamRoomID, newSeat.SeatNo);
             hsStu.HighSchoolStudent[0].ArchiveCode = studentWarrantNo;
             int result = 0;
             using (TypedDataSetManager<HighSchoolStudentEntity> update = new TypedDataSetManager<HighSchoolStudentEntity>(hsStu))
