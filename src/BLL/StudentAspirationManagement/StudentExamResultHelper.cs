@@ -19,12 +19,9 @@ namespace HSExamBusiness.StudentAspirationManagement
             string strSql = "select StudentId from HighSchoolStudent " +
                 " where ArchiveCode = @ArchiveCode";
             Collection<SqlParameter> sps = new Collection<SqlParameter>();
-            sps.Add(new SqlParameter("@ArchiveCode", (object)archiveCode ?? string.Empty));
+            sps.Add(new SqlParameter("@ArchiveCode", archiveCode ?? string.Empty));
             DataTable dt = DataExchangeBridge.ExecuteDataTable(strSql, CommandType.Text, sps);
-            string sId = "";
-            sId = dt.Rows.Count > 0 ? (string)dt.Rows[0][0] : null;
-           
-            return sId;
+            return dt.Rows.Count > 0 ? (string)dt.Rows[0][0] : null;
         }
         #endregion
 
@@ -40,12 +37,9 @@ namespace HSExamBusiness.StudentAspirationManagement
             string strSql = "select SubjectId from C_Subject " +
                 " where CodeName = @CodeName";
             Collection<SqlParameter> sps = new Collection<SqlParameter>();
-            sps.Add(new SqlParameter("@CodeName", (object)name ?? string.Empty));
+            sps.Add(new SqlParameter("@CodeName", name ?? string.Empty));
             DataTable dt = DataExchangeBridge.ExecuteDataTable(strSql, CommandType.Text, sps);
-            string sId = "";
-            sId = dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : null;
-
-            return sId;
+            return dt.Rows.Count > 0 ? dt.Rows[0][0].ToString() : null;
         }
         #endregion
 
@@ -144,8 +138,8 @@ namespace HSExamBusiness.StudentAspirationManagement
         {
             string strEvaluate = "EXECUTE ehsMakeStudentEvaluate2 @ArchiveCode,@StudentId";
             Collection<SqlParameter> sps = new Collection<SqlParameter>();
-            sps.Add(new SqlParameter("@ArchiveCode", (object)archiveCode ?? string.Empty));
-            sps.Add(new SqlParameter("@StudentId", (object)studentId ?? string.Empty));
+            sps.Add(new SqlParameter("@ArchiveCode", archiveCode ?? string.Empty));
+            sps.Add(new SqlParameter("@StudentId", studentId ?? string.Empty));
 
 
             try

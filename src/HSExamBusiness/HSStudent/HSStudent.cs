@@ -72,11 +72,7 @@ namespace HSExamBusiness.HSStudent
             codeParameter.Value = signUpCode ?? string.Empty;
             parameters.Add(codeParameter);
 
-            int result = 0;
-
-            result = DataExchangeBridge.ExecuteSql(sqlStr, System.Data.CommandType.Text, parameters);             
-
-            return result;
+            return DataExchangeBridge.ExecuteSql(sqlStr, System.Data.CommandType.Text, parameters);
         }
 
     }

@@ -522,8 +522,7 @@ namespace HSExamBusiness.StudentAspirationManagement
         /// </summary>
         private static string EscapeSql(object value)
         {
-            string text = Convert.ToString(value);
-            return text.Replace("'", "''");
+            return Convert.ToString(value).Replace("'", "''");
         }
 
         /// <summary>

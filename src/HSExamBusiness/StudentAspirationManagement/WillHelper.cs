@@ -210,13 +210,13 @@ namespace HSExamBusiness.StudentAspirationManagement
             string[] archiveCode = archiveCodes.Split(',');
             if (archiveCode.Length>0)
             {
-                sql += string.Format(" and ArchiveCode in (",new object());
+                sql += " and ArchiveCode in (";
                 foreach (string str in archiveCode)
                 {
                     sql += string.Format("'{0}',",SqlEscape(str));
                 }
                 sql = sql.TrimEnd(',');
-                sql += string.Format(" )", new object());
+                sql += " )";
             }
             sql += "order by E.SubjectOrderScore desc";
             DataTable dt = new DataTable();
@@ -301,13 +301,13 @@ namespace HSExamBusiness.StudentAspirationManagement
                 string[] archiveCodes = archiveCode.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries);
                 if (archiveCodes.Length>0)
                 {
-                    sql += string.Format(" and ArchiveCode in (", new object());
+                    sql += " and ArchiveCode in (";
                     foreach (string code in archiveCodes)
                     {
                         sql += string.Format("'{0}',", SqlEscape(code));
                     }
                     sql = sql.TrimEnd(',');
-                    sql += string.Format(" )", new object());
+                    sql += " )";
                 }
                 if (minScoreLevel != "")
                 {
@@ -341,9 +341,7 @@ namespace HSExamBusiness.StudentAspirationManagement
                 " and BatchCode = '{1}' " +
                 " and AuditRecordType = '2' " +
                 " order by AuditTime desc",SqlEscape(code),SqlEscape(batchCode));
-            string str= "";
-            str = DataExchangeBridge.ExecuteScalar(sql) as String;
-            return str;
+            return DataExchangeBridge.ExecuteScalar(sql) as String;
         }
         /// <summary>
         /// 撤销录取
@@ -365,9 +363,7 @@ namespace HSExamBusiness.StudentAspirationManagement
         public string getStudentIdByArchiveCode(string archiveCode)
         {
             string sql = string.Format("SELECT StudentId FROM  dbo.HighSchoolStudent WHERE ArchiveCode='{0}'", SqlEscape(archiveCode));
-            string studentId = "";
-            studentId = (String)DataExchangeBridge.ExecuteScalar(sql);
-            return studentId;
+            return (String)DataExchangeBridge.ExecuteScalar(sql);
         }
 
         /// <summary>
@@ -408,13 +404,13 @@ namespace HSExamBusiness.StudentAspirationManagement
             string[] archiveCodes = archiveCode.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (archiveCodes.Length > 0)
             {
-                sql += string.Format(" and V.ArchiveCode in (", new object());
+                sql += " and V.ArchiveCode in (";
                 foreach (string code in archiveCodes)
                 {
                     sql += string.Format("'{0}',", SqlEscape(code));
                 }
                 sql = sql.TrimEnd(',');
-                sql += string.Format(" )", new object());
+                sql += " )";
             }
             if (minScoreLevel != "")
             {
@@ -474,13 +470,13 @@ namespace HSExamBusiness.StudentAspirationManagement
             string[] archiveCodes = archiveCode.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (archiveCodes.Length > 0)
             {
-                sql += string.Format(" and V.ArchiveCode in (", new object());
+                sql += " and V.ArchiveCode in (";
                 foreach (string code in archiveCodes)
                 {
                     sql += string.Format("'{0}',", SqlEscape(code));
                 }
                 sql = sql.TrimEnd(',');
-                sql += string.Format(" )", new object());
+                sql += " )";
             }
             if (minScoreLevel != "")
             {

@@ -33,9 +33,7 @@ namespace HSExamBusiness.ExamPlanLogic
         /// <returns></returns>
         public int Update(string sql)
         {
-            int i = 0;
-            i = DataExchangeBridge.ExecuteSql(sql);
-            return i;
+            return DataExchangeBridge.ExecuteSql(sql);
         }
 
         #region
@@ -512,8 +510,7 @@ namespace HSExamBusiness.ExamPlanLogic
 
         public int CollectExamPointStudentCount(string p_ExamPointId)
         {
-            string sql = "";
-            sql = string.Format("select count(StudentId) from HighSchoolStudent where OrgId in(select orgId from dbo.ExamPointSchool where  ExamPointID={0})", SqlNumberList(p_ExamPointId));
+            string sql = string.Format("select count(StudentId) from HighSchoolStudent where OrgId in(select orgId from dbo.ExamPointSchool where  ExamPointID={0})", SqlNumberList(p_ExamPointId));
 
             return Convert.ToInt32(DataExchangeBridge.ExecuteScalar(sql));
         }
