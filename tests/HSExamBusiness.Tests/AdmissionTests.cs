@@ -9,7 +9,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 25-28: picking and auditing admissions (StudentWillPickHelper, WillHelper, PickWillHelper).
+    /// Picking and auditing admissions (StudentWillPickHelper, WillHelper, PickWillHelper).
     /// </summary>
     public class AdmissionTests : TestDatabase
     {

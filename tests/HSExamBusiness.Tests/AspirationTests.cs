@@ -9,7 +9,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 20-24: school admission plans, students' wills, will status, deadlines, operation history.
+    /// School admission plans, students' wills, will status, deadlines, operation history.
     /// </summary>
     public class AspirationTests : TestDatabase
     {

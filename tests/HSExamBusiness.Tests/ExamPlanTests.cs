@@ -9,7 +9,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 16-19: exam points and seating, late students, admission tickets, exam results.
+    /// Exam points and seating, late students, admission tickets, exam results.
     /// </summary>
     public class ExamPlanTests : TestDatabase
     {

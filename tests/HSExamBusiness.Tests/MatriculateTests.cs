@@ -6,7 +6,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 29-30: matriculation lists and school groups.
+    /// Matriculation lists and school groups.
     /// </summary>
     public class MatriculateTests : TestDatabase
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 5-10: accounts, organisations, lower-level accounts, rights, org trees, school structure.
+    /// Accounts, organisations, lower-level accounts, rights, org trees, school structure.
     /// </summary>
     public class OrganisationTests : TestDatabase
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 11-15: students, lists and photo statistics, photos, family and resume, rosters.
+    /// Students, lists and photo statistics, photos, family and resume, rosters.
     /// </summary>
     public class StudentTests : TestDatabase
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace HSExamBusiness.Tests
 {
     /// <summary>
-    /// Jobs 1-4: regions, application kinds, application roles, org types and grades.
+    /// Regions, application kinds, application roles, org types and grades.
     /// </summary>
     public class SystemManageTests : TestDatabase
     {
