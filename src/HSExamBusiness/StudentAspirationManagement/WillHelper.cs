@@ -353,8 +353,8 @@ namespace HSExamBusiness.StudentAspirationManagement
             string sql= string.Format("DELETE FROM dbo.WillPick WHERE StudentWillID IN( SELECT  StudentWillID FROM  dbo.HighSchoolStudentWill "+
                 " WHERE StudentId IN(  SELECT StudentId FROM  dbo.HighSchoolStudent " +
                " WHERE ArchiveCode='{0}' ))",SqlEscape(archiveCode));
-            int flag= DataExchangeBridge.ExecuteSql(sql);
-            if (flag>0) return "取消录取成功！";else return "取消录取失败！";
+            int count= DataExchangeBridge.ExecuteSql(sql);
+            if (count>0) return "取消录取成功！";else return "取消录取失败！";
         }
         /// <summary>
         /// 根据档案编号获取学生编号

@@ -80,8 +80,7 @@ namespace HSExamBusiness.ExamPlanLogic
         public int GetExamPointStudentCount(int examPointID)
         {
             string sql = string.Format("SELECT COUNT(*) FROM HIGHSCHOOLSTUDENT WHERE ORGID IN (SELECT ORGID FROM EXAMPOINTSCHOOL WHERE EXAMPOINTID = {0})", examPointID);
-            object obj = DataExchangeBridge.ExecuteScalar(sql);
-            return Convert.ToInt32(obj);
+            return Convert.ToInt32(DataExchangeBridge.ExecuteScalar(sql));
         }
 
         /// <summary>
